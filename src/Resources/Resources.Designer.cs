@@ -1,4 +1,4 @@
-namespace CWAInstaller.Resources {
+namespace InstallerResources {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>
