@@ -64,8 +64,8 @@ namespace CWAInstaller.UI
             if (regKey != null && regKey.GetValue(Constants.SSON_REGKEY_NAME) != null)
             {
                 isSSOnInstalled = true;
-                regKey.Close();
             }
+            regKey?.Close();
 
             // Only upgrades report it as installed, so fresh installs preselect it only from
             // switches.

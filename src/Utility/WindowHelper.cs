@@ -37,11 +37,10 @@ namespace CWAInstaller.Utility
                 if (displayArea != null)
                 {
                     Windows.Graphics.PointInt32 CenteredPosition = appW.Position;
-                    // Centering uses the work area size only, so on a monitor whose work area does
-                    // not start at 0,0 the window lands relative to the origin. For a 1920x1040
-                    // area and a 960x600 window this gives 480,220.
-                    CenteredPosition.X = ((displayArea.WorkArea.Width - appW.Size.Width) / 2);
-                    CenteredPosition.Y = ((displayArea.WorkArea.Height - appW.Size.Height) / 2);
+                    // Centred in the work area of the window's monitor. For a 1920x1040 area at
+                    // 0,0 and a 960x600 window this gives 480,220.
+                    CenteredPosition.X = displayArea.WorkArea.X + ((displayArea.WorkArea.Width - appW.Size.Width) / 2);
+                    CenteredPosition.Y = displayArea.WorkArea.Y + ((displayArea.WorkArea.Height - appW.Size.Height) / 2);
                     appW.Move(CenteredPosition);
                 }
 
@@ -72,9 +71,9 @@ namespace CWAInstaller.Utility
                 AppWindowTitleBar titleBar = appW.TitleBar;
                 if (pattern)
                 {
-                    appW.TitleBar.BackgroundColor = Windows.UI.Color.FromArgb(0, 84, 99, 1);
-                    appW.TitleBar.ButtonBackgroundColor = Windows.UI.Color.FromArgb(0, 84, 99, 1);
-                    appW.TitleBar.ButtonInactiveBackgroundColor = Windows.UI.Color.FromArgb(5, 117, 138, 1);
+                    appW.TitleBar.BackgroundColor = Windows.UI.Color.FromArgb(255, 0, 84, 99);
+                    appW.TitleBar.ButtonBackgroundColor = Windows.UI.Color.FromArgb(255, 0, 84, 99);
+                    appW.TitleBar.ButtonInactiveBackgroundColor = Windows.UI.Color.FromArgb(255, 5, 117, 138);
                     appW.TitleBar.ButtonHoverBackgroundColor = Colors.Teal;
                     appW.TitleBar.ButtonForegroundColor = Colors.White;
                     appW.TitleBar.ButtonHoverForegroundColor = Colors.White;
