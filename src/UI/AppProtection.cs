@@ -20,7 +20,7 @@ namespace CWAInstaller.UI
             this.URL = InstallerResources.Resources.Know_More_AppProtection;
             // Virtual calls in the constructor run the overrides before this subclass finishes its
             // own setup; fields they use must be assigned above this line.
-            this.IsSelectedForInstallation = (IsValidCommandLineParam() || IsInstalled()) ? true : false;
+            this.IsSelectedForInstallation = IsValidCommandLineParam() || IsInstalled();
         }
 
         public override void SelectForInstallation()

@@ -16,7 +16,7 @@ namespace CWAInstaller.UI
             this._initializationData = initializationData;
             this.Title = InstallerResources.Resources.MTOPTitle;
             this.Description = InstallerResources.Resources.Obrotro_MTOP_Description;
-            this.IsSelectedForInstallation = (IsValidCommandLineParam() || IsInstalled()) ? true : false;
+            this.IsSelectedForInstallation = IsValidCommandLineParam() || IsInstalled();
             // The agreement is created after IsSelectedForInstallation is computed, so those
             // checks must not depend on it.
             this.Agreement = new AddOnAgreement(InstallerResources.Resources.MTOPTitle, InstallerResources.Resources.MTOPLegalText);

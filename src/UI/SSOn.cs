@@ -15,7 +15,7 @@ namespace CWAInstaller.UI
             _initializationData = initializationData;
             this.Title = InstallerResources.Resources.Obrotro_SSON_Header;
             this.Description = InstallerResources.Resources.Obrotro_SSON_Description;
-            this.IsSelectedForInstallation = (IsValidCommandLineParam() || IsInstalled()) ? true : false;
+            this.IsSelectedForInstallation = IsValidCommandLineParam() || IsInstalled();
             this.URL = InstallerResources.Resources.Know_More_SSON;
         }
 
