@@ -64,12 +64,11 @@ namespace CWAInstaller.Utility
         /// True gives the dark teal title bar used on normal pages, false the white one used for
         /// message windows.
         /// </summary>
-        private void SetTitleBar(bool pattern)
+        private void SetTitleBar(bool darkTitleBar)
         {
             if (AppWindowTitleBar.IsCustomizationSupported() && appW != null)
             {
-                AppWindowTitleBar titleBar = appW.TitleBar;
-                if (pattern)
+                if (darkTitleBar)
                 {
                     appW.TitleBar.BackgroundColor = Windows.UI.Color.FromArgb(255, 0, 84, 99);
                     appW.TitleBar.ButtonBackgroundColor = Windows.UI.Color.FromArgb(255, 0, 84, 99);
@@ -174,7 +173,6 @@ namespace CWAInstaller.Utility
         /// </summary>
         public void GeneralWindowSize(bool isProgressPage = false, ManualResetEvent manualEvent = null, ProgressType progressType = ProgressType.INSTALL)
         {
-            var windowId = hWnd;
             this.isProgressPage = isProgressPage;
             this.manualEvent = manualEvent;
             this.progressType = progressType;
@@ -184,7 +182,6 @@ namespace CWAInstaller.Utility
 
         public void ProgressWindowSize()
         {
-            var windowId = hWnd;
             this.SetWindowSize(this.hWnd, 640, 400);
             // Removes the border and title bar so the progress page cannot be closed or moved
             // through window chrome.
@@ -197,7 +194,6 @@ namespace CWAInstaller.Utility
         /// </summary>
         public void MessageWindowSize(double width = 640, double height = 300)
         {
-            var windowId = hWnd;
             this.SetTitleBar(false);
             this.SetWindowSize(this.hWnd, (int)width, (int)height);
         }
@@ -214,10 +210,10 @@ namespace CWAInstaller.Utility
         /// </summary>
         private void SetWindowSize(IntPtr hwnd, int width, int height)
         {
-            float scalingf = PInvoke.User32.GetDpiForWindow(hwnd);
-            float scaleddpif = scalingf / 96;
-            width = (int)((float)width * scaleddpif);
-            height = (int)((float)height * scaleddpif);
+            float dpi = PInvoke.User32.GetDpiForWindow(hwnd);
+            float scale = dpi / 96;
+            width = (int)(width * scale);
+            height = (int)(height * scale);
             User32.SetWindowPos(hwnd, User32.SpecialWindowHandles.HWND_TOP, 0, 0, width, height,
                 User32.SetWindowPosFlags.SWP_NOMOVE | User32.SetWindowPosFlags.SWP_NOACTIVATE);
         }
